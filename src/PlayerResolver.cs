@@ -1,9 +1,5 @@
-using System;
-using System.Linq;
 using System.Reflection;
 using GameNetcodeStuff;
-using UnityEngine.SceneManagement;
-using UnityEngine;
 namespace CruiserDisconnectFix;
 /// <summary>
 /// Maps client ids and player objects to slots in StartOfRound.allPlayerScripts, using -1 to mean
