@@ -334,7 +334,7 @@ internal static class CruiserTracker
 
                         Plugin.LogWarning(
                             $"[{phase}] NETWORK SYNC: temporarily restored " +
-                            $"DriverSeatTrigger.lockedPlayer=" +
+                            "DriverSeatTrigger.lockedPlayer=" +
                             $"{player.transform.name}.");
                     }
 
@@ -397,8 +397,8 @@ internal static class CruiserTracker
 
                                     Plugin.LogWarning(
                                         $"[{phase}] NETWORK RPC RELEASE: " +
-                                        $"DriverSeatTrigger" +
-                                        $".StopUsingClientRpc(" +
+                                        "DriverSeatTrigger" +
+                                        ".StopUsingClientRpc(" +
                                         $"{resolvedPlayerId}) sent.");
                                 }
                                 catch (Exception exception)
@@ -425,14 +425,14 @@ internal static class CruiserTracker
 
                                     Plugin.LogWarning(
                                         $"[{phase}] NETWORK RPC RELEASE: " +
-                                        $"CancelPlayerInControlOfVehicleClientRpc(" +
+                                        "CancelPlayerInControlOfVehicleClientRpc(" +
                                         $"{resolvedPlayerId}) sent.");
                                 }
                                 catch (Exception exception)
                                 {
                                     Plugin.LogWarning(
                                         $"[{phase}] CancelPlayerInControlOfVehicleClientRpc " +
-                                        $"failed: " +
+                                        "failed: " +
                                         ReflectionUtil.Unwrap(exception));
                                 }
                             }
@@ -440,8 +440,8 @@ internal static class CruiserTracker
                             {
                                 Plugin.LogError(
                                     $"[{phase}] NETWORK RPC RELEASE FAILED: " +
-                                    $"CancelPlayerInControlOfVehicleClientRpc(" +
-                                    $"int) not found.");
+                                    "CancelPlayerInControlOfVehicleClientRpc(" +
+                                    "int) not found.");
                             }
 
                             // If the ignitionStarted field cannot be read, the remove-control RPC
@@ -467,7 +467,7 @@ internal static class CruiserTracker
 
                                     Plugin.LogWarning(
                                         $"[{phase}] NETWORK RPC RELEASE: " +
-                                        $"RemovePlayerControlOfVehicleClientRpc(" +
+                                        "RemovePlayerControlOfVehicleClientRpc(" +
                                         $"{resolvedPlayerId}, " +
                                         $"ignitionStarted={ignitionStarted}) sent.");
                                 }
@@ -475,7 +475,7 @@ internal static class CruiserTracker
                                 {
                                     Plugin.LogWarning(
                                         $"[{phase}] " +
-                                        $"RemovePlayerControlOfVehicleClientRpc failed: " +
+                                        "RemovePlayerControlOfVehicleClientRpc failed: " +
                                         ReflectionUtil.Unwrap(exception));
                                 }
                             }
@@ -483,30 +483,30 @@ internal static class CruiserTracker
                             {
                                 Plugin.LogError(
                                     $"[{phase}] NETWORK RPC RELEASE FAILED: " +
-                                    $"RemovePlayerControlOfVehicleClientRpc(" +
-                                    $"int,bool) not found.");
+                                    "RemovePlayerControlOfVehicleClientRpc(" +
+                                    "int,bool) not found.");
                             }
                         }
                         else
                         {
                             Plugin.LogError(
                                 $"[{phase}] NETWORK RPC RELEASE FAILED: " +
-                                $"could not resolve departing player slot/playerId.");
+                                "could not resolve departing player slot/playerId.");
                         }
                     }
                     else
                     {
                         Plugin.LogError(
                             $"[{phase}] NETWORK SYNC FAILED: " +
-                            $"PlayerControllerB.CancelSpecialTriggerAnimations() " +
-                            $"was not found.");
+                            "PlayerControllerB.CancelSpecialTriggerAnimations() " +
+                            "was not found.");
                     }
                 }
                 catch (Exception exception)
                 {
                     Plugin.LogWarning(
                         $"[{phase}] NETWORK SYNC CancelSpecialTriggerAnimations " +
-                        $"failed: " +
+                        "failed: " +
                         ReflectionUtil.Unwrap(exception));
                 }
                 finally
